@@ -19,8 +19,8 @@ namespace Brimerel.MethodEditor.ExactiveNative
 
         public virtual decimal MaxInjectTimeAuto
         {
-            get { return MaxInjectTime; }
-            set { MaxInjectTime = (value == MaxInjectTimeMinimum) ? decimal.MinusOne : value; }
+            get { return base.MaxInjectTime; }
+            set { base.MaxInjectTime = (value == MaxInjectTimeMinimum) ? decimal.MinusOne : value; }
         }
     }
 }

@@ -8,7 +8,6 @@ using Brimerel.MethodEditor.Link.PropertyGrids;
 using Brimerel.MethodEditor.Link.Toolbox;
 using Brimerel.MethodEditor.Link.Toolbox.Serialization;
 using Brimerel.MethodEditor.Generic.Reporter;
-using Brimerel.MethodEditor.Exactive.Editors;
 using System.Drawing.Design;
 
 namespace Brimerel.MethodEditor.ExactiveNative.AIF
@@ -251,7 +250,7 @@ namespace Brimerel.MethodEditor.ExactiveNative.AIF
     [Category(AIF), DisplayName("CE / stepped CE"), DescriptionName("CE / stepped CE", typeof(NativeDescriptions)), RefreshProperties(RefreshProperties.Repaint)]
     [DefaultValueFor(typeof(decimal), nameof(DefaultValueHcd), Indirect = true)]
     [Editor(typeof(Generic.Editors.CollisionEnergyEditor), typeof(UITypeEditor))]
-    [Editor(typeof(Exactive.Editors.CollisionEnergyConverter), typeof(TypeConverter))]
+    [Editor(typeof(Editors.CollisionEnergyConverter), typeof(TypeConverter))]
     [Lend(typeof(PlainAifView), ParentCollect = true)]
     public CollisionEnergies HcdEnergyAif { get { return m_parent.HcdEnergies; } set { m_parent.HcdEnergies = value; } }
 
