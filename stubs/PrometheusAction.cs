@@ -362,56 +362,64 @@ namespace Brimerel.Prometheus
 	}
 }
 
+namespace Brimerel.MethodEditor.Exactive
+{
+	/// <summary>An Exactive experiment of the host, reduced to its names.</summary>
+	public abstract class ExactiveExperiment : Generic.PrometheusAction
+	{
+		readonly string m_xmlName, m_publicName;
+
+		protected ExactiveExperiment(IToolbox toolbox, Generic.InstrumentValues instrumentValues, string xmlName, string publicName)
+			: base(toolbox, instrumentValues)
+		{
+			m_xmlName = xmlName;
+			m_publicName = publicName;
+		}
+
+		protected internal override string XmlName => m_xmlName;
+		public override string PublicName => m_publicName;
+	}
+}
+
 namespace Brimerel.MethodEditor.Exactive.FS
 {
-	public abstract class PlainFullscan : Generic.PrometheusAction
+	public abstract class PlainFullscan : ExactiveExperiment
 	{
-		protected PlainFullscan(IToolbox toolbox, Generic.InstrumentValues instrumentValues) : base(toolbox, instrumentValues) { }
-		protected internal override string XmlName => "Fullscan";
-		public override string PublicName => "Full MS";
+		protected PlainFullscan(IToolbox toolbox, Generic.InstrumentValues instrumentValues) : base(toolbox, instrumentValues, "Fullscan", "Full MS") { }
 	}
 }
 
 namespace Brimerel.MethodEditor.Exactive.AIF
 {
-	public abstract class PlainAif : Generic.PrometheusAction
+	public abstract class PlainAif : ExactiveExperiment
 	{
-		protected PlainAif(IToolbox toolbox, Generic.InstrumentValues instrumentValues) : base(toolbox, instrumentValues) { }
-		protected internal override string XmlName => "Aif";
-		public override string PublicName => "AIF";
+		protected PlainAif(IToolbox toolbox, Generic.InstrumentValues instrumentValues) : base(toolbox, instrumentValues, "Aif", "AIF") { }
 	}
 }
 
 namespace Brimerel.MethodEditor.Exactive.FS_AIF
 {
-	public abstract class FsAifFullscan : Generic.PrometheusAction
+	public abstract class FsAifFullscan : ExactiveExperiment
 	{
-		protected FsAifFullscan(IToolbox toolbox, Generic.InstrumentValues instrumentValues) : base(toolbox, instrumentValues) { }
-		protected internal override string XmlName => "FsAif";
-		public override string PublicName => "NG-DIA";
+		protected FsAifFullscan(IToolbox toolbox, Generic.InstrumentValues instrumentValues) : base(toolbox, instrumentValues, "FsAif", "NG-DIA") { }
 	}
 
-	public abstract class FsAifFragmentation : Generic.PrometheusAction
+	public abstract class FsAifFragmentation : ExactiveExperiment
 	{
-		protected FsAifFragmentation(IToolbox toolbox, Generic.InstrumentValues instrumentValues) : base(toolbox, instrumentValues) { }
-		protected internal override string XmlName => "FsAifFragmentation";
-		public override string PublicName => "NG-DIA fragmentation";
+		protected FsAifFragmentation(IToolbox toolbox, Generic.InstrumentValues instrumentValues)
+			: base(toolbox, instrumentValues, "FsAifFragmentation", "NG-DIA fragmentation") { }
 	}
 }
 
 namespace Brimerel.MethodEditor.Exactive.TopN
 {
-	public abstract class TopN_Fullscan : Generic.PrometheusAction
+	public abstract class TopN_Fullscan : ExactiveExperiment
 	{
-		protected TopN_Fullscan(IToolbox toolbox, Generic.InstrumentValues instrumentValues) : base(toolbox, instrumentValues) { }
-		protected internal override string XmlName => "TopN";
-		public override string PublicName => "TopN";
+		protected TopN_Fullscan(IToolbox toolbox, Generic.InstrumentValues instrumentValues) : base(toolbox, instrumentValues, "TopN", "TopN") { }
 	}
 
-	public abstract class TopN_MsMs : Generic.PrometheusAction
+	public abstract class TopN_MsMs : ExactiveExperiment
 	{
-		protected TopN_MsMs(IToolbox toolbox, Generic.InstrumentValues instrumentValues) : base(toolbox, instrumentValues) { }
-		protected internal override string XmlName => "TopN_MsMs";
-		public override string PublicName => "TopN MS²";
+		protected TopN_MsMs(IToolbox toolbox, Generic.InstrumentValues instrumentValues) : base(toolbox, instrumentValues, "TopN_MsMs", "TopN MS²") { }
 	}
 }
