@@ -54,7 +54,7 @@ namespace Brimerel.MethodEditor.Generic
 namespace Brimerel.MethodEditor.Generic.Editors
 {
 	/// <summary>Converts text such as "20, 35, 50 eV" to collision energies and back, within its settings.</summary>
-	public class CollisionEnergyConverter : TypeConverter
+	public class CollisionEnergyConverter : TextConverter<CollisionEnergies>
 	{
 		public int FractionalDigits { get; set; }
 		public decimal Minimum { get; set; }
@@ -70,43 +70,53 @@ namespace Brimerel.MethodEditor.Generic.Editors
 			return defaultMode;
 		}
 
-		public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
+		protected override CollisionEnergies Parse(string text)
 		{
-			return sourceType == typeof(string) || base.CanConvertFrom(context, sourceType);
-		}
-
-		public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
-		{
-			var text = value as string;
-			if (text == null)
-				return base.ConvertFrom(context, culture, value);
 			string[] parts = text.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 			if (parts.Length < CountMinimum || parts.Length > CountMaximum)
-				throw new ArgumentException("From " + CountMinimum + " to " + CountMaximum + " collision energies are allowed.", nameof(value));
+				throw new ArgumentException("From " + CountMinimum + " to " + CountMaximum + " collision energies are allowed.", nameof(text));
 			var energies = new decimal[parts.Length];
 			for (int i = 0; i < parts.Length; i++)
 			{
 				energies[i] = Math.Round(Unit.Parse(parts[i], Units), FractionalDigits);
 				if (energies[i] < Minimum || energies[i] > Maximum)
-					throw new ArgumentOutOfRangeException(nameof(value), energies[i], "Collision energies from " + Minimum + " to " + Maximum + " are allowed.");
+					throw new ArgumentOutOfRangeException(nameof(text), energies[i], "Collision energies from " + Minimum + " to " + Maximum + " are allowed.");
 			}
 			return new CollisionEnergies(null, energies);
 		}
 
-		public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+		protected override string Format(CollisionEnergies energies)
 		{
-			var energies = value as CollisionEnergies;
-			if (destinationType != typeof(string) || energies == null)
-				return base.ConvertTo(context, culture, value, destinationType);
 			IUnit unit = Units.FirstOrDefault(u => u.Name != "");
 			return unit == null ? energies.ToString() : energies + " " + unit.Name;
 		}
 	}
 
 	/// <summary>Converts a set of charge states such as "1, 2, 3" (ascending, each once) and back.</summary>
-	public class ChargeSetConverter : TypeConverter
+	public class ChargeSetConverter : TextConverter<int[]>
 	{
 		public InstrumentValues InstrumentValues { get; set; }
+
+		protected override int[] Parse(string text)
+		{
+			int[] charges = text.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
+				.Select(c => int.Parse(c, CultureInfo.InvariantCulture)).Distinct().OrderBy(c => c).ToArray();
+			if (charges.Any(c => c < 1))
+				throw new ArgumentOutOfRangeException(nameof(text), text, "Charge states start at 1.");
+			return charges;
+		}
+
+		protected override string Format(int[] charges)
+		{
+			return string.Join(", ", charges);
+		}
+	}
+
+	/// <summary>Converts between text and values of T; other conversions are the TypeConverter's.</summary>
+	public abstract class TextConverter<T> : TypeConverter where T : class
+	{
+		protected abstract T Parse(string text);
+		protected abstract string Format(T value);
 
 		public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
 		{
@@ -116,21 +126,13 @@ namespace Brimerel.MethodEditor.Generic.Editors
 		public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
 		{
 			var text = value as string;
-			if (text == null)
-				return base.ConvertFrom(context, culture, value);
-			int[] charges = text.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
-				.Select(c => int.Parse(c, CultureInfo.InvariantCulture)).Distinct().OrderBy(c => c).ToArray();
-			if (charges.Any(c => c < 1))
-				throw new ArgumentOutOfRangeException(nameof(value), text, "Charge states start at 1.");
-			return charges;
+			return text == null ? base.ConvertFrom(context, culture, value) : Parse(text);
 		}
 
 		public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
 		{
-			var charges = value as int[];
-			if (destinationType != typeof(string) || charges == null)
-				return base.ConvertTo(context, culture, value, destinationType);
-			return string.Join(", ", charges);
+			var typed = value as T;
+			return destinationType != typeof(string) || typed == null ? base.ConvertTo(context, culture, value, destinationType) : Format(typed);
 		}
 	}
 
