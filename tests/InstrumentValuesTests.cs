@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Xml;
 using Brimerel.MethodEditor.ExactiveNative;
@@ -88,6 +89,9 @@ namespace ExactiveNative.Tests
 			Assert.Equal(70000m, restored.GlobalSettings[GlobalSettingsElements.Resolution]);
 			Assert.Equal(UserRole.GeneralEditUser, restored.UserRole);
 			Assert.Same(other, restored.Toolbox);
+			// each load leaves the shared Exactive values with the restored values' own handlers alone
+			Assert.Equal(new[] { 1, 1 }, new[] { "IsolationWindowChanged", "MsxGroupElementMaximumChanged" }.Select(name => ((Delegate)typeof(InstrumentValues)
+				.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(restored.PrometheusValues)).GetInvocationList().Length));
 
 			restored.SetSegmentSettings(0, restored.SetSegmentSettingsPrepare(Saved(other, new SerializationObject("FeatureLoadSets", "EMR"))));
 			Assert.Equal("EMR", restored.GetSegmentSettings(0)["FeatureLoadSets"]);

@@ -387,7 +387,16 @@ namespace Brimerel.MethodEditor.ExactiveNative
             if (segmentNumber != 0) return;
 
             IToolbox toolbox = m_toolbox;
-            new NativeValues(SystemTemplatePath, InstrumentProperties, PrometheusValues).CopyTo(this);
+            NativeValues defaults = new NativeValues(SystemTemplatePath, InstrumentProperties, PrometheusValues);
+            defaults.CopyTo(this);
+            if (PrometheusValues != null)
+            {
+                // The shared values stay in use: release only the defaults' handlers on them, then the defaults
+                PrometheusValues.IsolationWindowChanged -= defaults.PrometheusValues_IsolationWindowChanged;
+                PrometheusValues.MsxGroupElementMaximumChanged -= defaults.PrometheusValues_MsxGroupElementMaximumChanged;
+                defaults.PrometheusValues = null;
+            }
+            defaults.Dispose();
             m_toolbox = toolbox;
 
             // Update feature set definitions if any
