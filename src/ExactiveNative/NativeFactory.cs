@@ -23,7 +23,7 @@ namespace Brimerel.MethodEditor.ExactiveNative
         {
             var nativeValues = (NativeValues)Toolbox.InstrumentValues;
 
-            var hiddenTools = new List<INodeInfo>
+            return new List<INodeInfo>
             {
                 // Fullscan (UI-hidden)
                 new HiddenTool(new Exactive.FS.PlainFullscan(Toolbox, nativeValues.PrometheusValues)),
@@ -57,34 +57,32 @@ namespace Brimerel.MethodEditor.ExactiveNative
                 new HiddenTool(new AIF.PlainAif(Toolbox, nativeValues)),
                 new ToolTemplate(new AIF.PlainAif(Toolbox, nativeValues), "EMR"),
             };
-           
-            return hiddenTools;
         }
 
         /// <summary>
         /// builds the NG-DIA Tool
         /// </summary>
-        private ToolTemplate ConstructNgdiaWorkflow(IToolbox toolbox, Brimerel.MethodEditor.Exactive.PrometheusValues nativeValues)
+        private ToolTemplate ConstructNgdiaWorkflow(IToolbox toolbox, Brimerel.MethodEditor.Exactive.PrometheusValues prometheusValues)
         {
-            var tool1 = new FsAifFullscan(toolbox, nativeValues);
-            var tool2 = new FsAifFragmentation(toolbox, nativeValues);
+            var fullscan = new FsAifFullscan(toolbox, prometheusValues);
+            var fragmentation = new FsAifFragmentation(toolbox, prometheusValues);
 
-            toolbox.EstablishLink(tool1, tool2);
+            toolbox.EstablishLink(fullscan, fragmentation);
 
-            return new ToolTemplate(tool1, "General");
+            return new ToolTemplate(fullscan, "General");
         }
 
         /// <summary>
         /// builds the Top N Tool
         /// </summary>
-        private ToolTemplate ConstructTopNWorkflow(IToolbox toolbox, Brimerel.MethodEditor.Exactive.PrometheusValues nativeValues)
+        private ToolTemplate ConstructTopNWorkflow(IToolbox toolbox, Brimerel.MethodEditor.Exactive.PrometheusValues prometheusValues)
         {
-            var tool1 = new TopN_Fullscan(toolbox, nativeValues);
-            var tool2 = new TopN_MsMs(toolbox, nativeValues);
+            var fullscan = new TopN_Fullscan(toolbox, prometheusValues);
+            var msMs = new TopN_MsMs(toolbox, prometheusValues);
 
-            toolbox.EstablishLink(tool1, tool2);
+            toolbox.EstablishLink(fullscan, msMs);
 
-            return new ToolTemplate(tool1, "General");
+            return new ToolTemplate(fullscan, "General");
         }
 
         public IToolbox Toolbox
@@ -95,7 +93,7 @@ namespace Brimerel.MethodEditor.ExactiveNative
                 m_toolbox = value;
                 if (Toolbox != null)
                 {
-                    ((InstrumentValues) Toolbox.InstrumentValues).Toolbox = Toolbox;
+                    Toolbox.InstrumentValues.Toolbox = Toolbox;
                 }
             }
         }
