@@ -40,7 +40,7 @@ namespace Brimerel.MethodEditor.ExactiveNative.FS
 				PrometheusElements.Microscans |
 				PrometheusElements.SpectrumDataType;
 			m_view = new PlainFullscanView(this);
-			((IChanged)MassRange).Changed += MassRange_Changed;
+			MassRange.Changed += MassRange_Changed;
 			}
 		/// <inheritdoc/>
 		protected override void Dispose(bool disposeEvenManagedStuff)
@@ -49,7 +49,7 @@ namespace Brimerel.MethodEditor.ExactiveNative.FS
 				{
 				try
 					{
-					((IChanged)MassRange).Changed -= MassRange_Changed;
+					MassRange.Changed -= MassRange_Changed;
 					}
 				catch //best effort
 					{

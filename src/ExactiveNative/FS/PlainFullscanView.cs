@@ -89,7 +89,7 @@ namespace Brimerel.MethodEditor.ExactiveNative.FS
 		[Lend(typeof(PlainFullscanView), ParentCollect = true)]
 		public decimal? SourceEnergy
 			{
-			get { var v = m_parent.SourceEnergy; return v.HasValue ? v.Value : 0; }
+			get { return m_parent.SourceEnergy ?? 0; }
 			set { m_parent.SourceEnergy = value; }
 			}
 		[Browsable(false)]
