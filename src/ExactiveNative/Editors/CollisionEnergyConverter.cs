@@ -20,8 +20,8 @@ namespace Brimerel.MethodEditor.ExactiveNative.Editors
 		public CollisionEnergyConverter()
 			{
 			FractionalDigits = 1;
-			Minimum = 10;
-			Maximum = 200;
+			Minimum = NativeValues.NormalizedCollisionEnergyMinimumConst;
+			Maximum = NativeValues.NormalizedCollisionEnergyMaximumConst;
 			CountMinimum = 1;
 			CountMaximum = 3;
 			DefaultEnergyType = CalculateDefaultEnergyType(CollisionEnergyMode.StepWave, CollisionEnergyMode.StepWave);
